@@ -1,0 +1,247 @@
+using System;
+using System.Runtime.InteropServices;
+// 
+// This file contains the type definitions for INetFwMgr, 
+// INetFwAuthorizedApplications, INetFwAuthorizedApplication,
+// INetFwOpenPorts, INetFwOpenPort, INetFwProfile,
+// and INetFwPolicy, as referenced in various MSDN articles. 
+
+namespace NetFwTypeLib
+{
+    /// <summary>
+    /// Values are the IP protocol numbers the firewall expects: 6 for TCP, 17 for UDP, and 256 to
+    /// mean any.
+    /// </summary>
+    public enum NET_FW_IP_PROTOCOL_
+    {
+        NET_FW_IP_PROTOCOL_TCP = 6,
+        NET_FW_IP_PROTOCOL_UDP = 17,
+        NET_FW_IP_PROTOCOL_ANY = 256
+    }
+        /// <summary>
+        /// A firewall exception for one program, keyed by its executable path.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+            | TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual)]
+        [Guid("B5E64FFA-C2C5-444E-A301-FB5E00018050")]
+        public interface INetFwAuthorizedApplication
+        {
+            // Properties:
+            [DispId(1)]
+            [TypeLibFunc((short)0x40)]
+            string Name
+            {
+                [return: MarshalAs(UnmanagedType.BStr)]
+                [DispId(1)]
+                [TypeLibFunc((short)0x40)]
+                get;
+                [param: In]
+                [param: MarshalAs(UnmanagedType.BStr)]
+                [DispId(1)]
+                [TypeLibFunc((short)0x40)]
+                set;
+            }
+
+            [DispId(2)]
+            [TypeLibFunc((short)0x40)]
+            string ProcessImageFileName
+            {
+                [return: MarshalAs(UnmanagedType.BStr)]
+                [DispId(2)]
+                [TypeLibFunc((short)0x40)]
+                get;
+                [param: In]
+                [param: MarshalAs(UnmanagedType.BStr)]
+                [DispId(2)]
+                [TypeLibFunc((short)0x40)]
+                set;
+            }
+
+        }
+
+        /// <summary>
+        /// The profile's list of program exceptions; Remove takes the same image path that was set
+        /// on the added entry.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+            | TypeLibTypeFlags.FDual)]
+        [Guid("644EFD52-CCF9-486C-97A2-39F352570B30")]
+        public interface INetFwAuthorizedApplications : System.Collections.IEnumerable
+        {
+            // Methods:
+            [DispId(2)]
+            [TypeLibFunc((short)0x40)]
+            void Add(
+                [In]
+                [MarshalAs(UnmanagedType.Interface)]
+                NetFwTypeLib.INetFwAuthorizedApplication app);
+
+            [DispId(3)]
+            [TypeLibFunc((short)0x40)]
+            void Remove(
+                [In]
+                [MarshalAs(UnmanagedType.BStr)]
+                string imageFileName);
+
+        }
+
+        /// <summary>
+        /// Top-level firewall manager, the entry point that leads to the local policy.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+            | TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual)]
+        [Guid("F7898AF5-CAC4-4632-A2EC-DA06E5111AF2")]
+        public interface INetFwMgr
+        {
+            // Properties:
+            [DispId(1)]
+            [TypeLibFunc((short)0x40)]
+            NetFwTypeLib.INetFwPolicy LocalPolicy
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(1)]
+                [TypeLibFunc((short)0x40)]
+                get;
+            }
+
+        }
+
+        /// <summary>
+        /// One globally open port. The DispId values must match the COM interface, so 2 is skipped
+        /// on purpose here and must not be renumbered.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+                    | TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual)]
+        [Guid("E0483BA0-47FF-4D9C-A6D6-7741D0B195F7")]
+        public interface INetFwOpenPort
+        {
+            // Properties:
+            [DispId(1)]
+            string Name
+            {
+                [DispId(1)]
+                [return: MarshalAs(UnmanagedType.BStr)]
+                get;
+                [DispId(1)]
+                [param: In,
+                    MarshalAs(UnmanagedType.BStr)]
+                set;
+            }
+
+            /// <summary>
+            /// Uses the same protocol numbering as NET_FW_IP_PROTOCOL_; Remove needs both this and
+            /// Port to find the entry.
+            /// </summary>
+            [DispId(3)]
+            NetFwTypeLib.NET_FW_IP_PROTOCOL_ Protocol
+            {
+                [DispId(3)]
+                get;
+                [DispId(3)]
+                [param: In]
+                set;
+            }
+
+            [DispId(4)]
+            int Port
+            {
+                [DispId(4)]
+                get;
+                [DispId(4)]
+                [param: In]
+                set;
+            }
+        }
+
+        /// <summary>
+        /// The profile's list of open ports; an entry is identified by port number plus protocol,
+        /// not by its name.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+            | TypeLibTypeFlags.FDual)]
+        [Guid("C0E9D7FA-E07E-430A-B19A-090CE82D92E2")]
+        public interface INetFwOpenPorts : System.Collections.IEnumerable
+        {
+            // Methods:
+            [DispId(2)]
+            [TypeLibFunc((short)0x40)]
+            void Add(
+                [In]
+                [MarshalAs(UnmanagedType.Interface)]
+                NetFwTypeLib.INetFwOpenPort Port);
+
+            /// <summary>
+            /// Port and protocol together name the entry, so a TCP entry is not matched by a UDP
+            /// remove.
+            /// </summary>
+            [DispId(3)]
+            [TypeLibFunc((short)0x40)]
+            void Remove(
+                [In]
+                int portNumber,
+                [In]
+                NetFwTypeLib.NET_FW_IP_PROTOCOL_ ipProtocol);
+
+        }
+
+        /// <summary>
+        /// Local firewall policy; only the profile currently in force is exposed.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+            | TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual)]
+        [Guid("D46D2478-9AC9-4008-9DC7-5563CE5536CC")]
+        public interface INetFwPolicy
+        {
+            // Properties:
+            [DispId(1)]
+            [TypeLibFunc((short)0x40)]
+            NetFwTypeLib.INetFwProfile CurrentProfile
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(1)]
+                [TypeLibFunc((short)0x40)]
+                get;
+            }
+
+        }
+
+        /// <summary>
+        /// Only the two collections used by the installer are declared; their DispIds 8 and 10 must
+        /// match the COM interface, and the gaps must stay.
+        /// </summary>
+        [ComImport]
+        [TypeLibType(TypeLibTypeFlags.FOleAutomation
+            | TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual)]
+        [Guid("174A0DDA-E9F9-449D-993B-21AB667CA456")]
+        public interface INetFwProfile
+        {
+            // Properties:
+
+            [DispId(8)]
+            [TypeLibFunc((short)0x40)]
+            NetFwTypeLib.INetFwOpenPorts GloballyOpenPorts
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(8)]
+                [TypeLibFunc((short)0x40)]
+                get;
+            }
+
+            [DispId(10)]
+            [TypeLibFunc((short)0x40)]
+            NetFwTypeLib.INetFwAuthorizedApplications AuthorizedApplications
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(10)]
+                [TypeLibFunc((short)0x40)]
+                get;
+            }
+
+        }
+}

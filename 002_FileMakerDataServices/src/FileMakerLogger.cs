@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace FileMakerDataServices
+{
+    public class FileMakerLogger
+    {
+        private const string LOG_FILENAME = "gateway.log";
+        private static string LogFilePath;
+
+        public static string logFilePath
+        {
+            set { LogFilePath = value; }
+            get { return LogFilePath; }
+        }
+
+        static FileMakerLogger()
+        {
+            logFilePath = getApplicationPath() + @"\" + LOG_FILENAME;
+        }
+
+        private static string getApplicationPath()
+        {
+            string lPath = Path.GetDirectoryName( Assembly.GetEntryAssembly().Location );
+            return lPath;
+        }
+
+        public static void logEntry( string pLine )
+        {
+            getApplicationPath();
+            File.AppendAllText( logFilePath, DateTime.Now.ToString() + "\t" + pLine + Environment.NewLine );
+        }
+    }
+}
