@@ -29,7 +29,6 @@ namespace NetFwTypeLib
         {
             // Properties:
             [DispId(1)]
-            [TypeLibFunc((short)0x40)]
             string Name
             {
                 [return: MarshalAs(UnmanagedType.BStr)]
@@ -44,7 +43,6 @@ namespace NetFwTypeLib
             }
 
             [DispId(2)]
-            [TypeLibFunc((short)0x40)]
             string ProcessImageFileName
             {
                 [return: MarshalAs(UnmanagedType.BStr)]
@@ -98,7 +96,6 @@ namespace NetFwTypeLib
         {
             // Properties:
             [DispId(1)]
-            [TypeLibFunc((short)0x40)]
             NetFwTypeLib.INetFwPolicy LocalPolicy
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
@@ -200,7 +197,6 @@ namespace NetFwTypeLib
         {
             // Properties:
             [DispId(1)]
-            [TypeLibFunc((short)0x40)]
             NetFwTypeLib.INetFwProfile CurrentProfile
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
@@ -224,7 +220,6 @@ namespace NetFwTypeLib
             // Properties:
 
             [DispId(8)]
-            [TypeLibFunc((short)0x40)]
             NetFwTypeLib.INetFwOpenPorts GloballyOpenPorts
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
@@ -234,7 +229,6 @@ namespace NetFwTypeLib
             }
 
             [DispId(10)]
-            [TypeLibFunc((short)0x40)]
             NetFwTypeLib.INetFwAuthorizedApplications AuthorizedApplications
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
