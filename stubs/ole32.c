@@ -51,7 +51,7 @@ static FILE *state(const char *mode)
     return path ? fopen(path, mode) : NULL;
 }
 
-/* Rewrites the state without the entry that starts with prefix; a new entry, if given, is appended. */
+/* Rewrites the state without the entry that starts with prefix (which it frees); a new entry, if given, is appended. */
 static HRESULT update(char *prefix, const char *name)
 {
     FILE *f = state("a+");
