@@ -55,8 +55,10 @@ static FILE *state(const char *mode)
 static HRESULT update(char *prefix, const char *name)
 {
     FILE *f = state("a+");
-    if (!f)
+    if (!f) {
+        free(prefix);
         return E_FAIL;
+    }
     fseek(f, 0, SEEK_END);
     long size = ftell(f);
     char *text = calloc(size + 1, 1);
