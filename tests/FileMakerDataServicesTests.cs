@@ -53,7 +53,8 @@ public class FileMakerDataServicesTests
         }
         finally
         {
-            lGateway.Kill();
+            if ( !lGateway.HasExited )
+                lGateway.Kill();
         }
     }
 
