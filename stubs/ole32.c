@@ -124,17 +124,26 @@ static HRESULT RemovePort(Object *self, int32_t number, int32_t protocol)
     return update(prefix, NULL);
 }
 
-/* Slots 0-2 are IUnknown's, 3-6 IDispatch's (never called), then each interface's members in order. */
+/* Slots 0-2 are IUnknown's, 3-6 IDispatch's (never called), then each interface's members in the firewall's
+ * own order, property getters before setters; members Firewall doesn't call answer E_NOTIMPL. */
 #define UNKNOWN_DISPATCH (void *)QueryInterface, (void *)AddRef, (void *)Release, \
     (void *)NotImplemented, (void *)NotImplemented, (void *)NotImplemented, (void *)NotImplemented
+#define NOT_CALLED (void *)NotImplemented
 static void *mgrVtbl[] = { UNKNOWN_DISPATCH, (void *)GetLocalPolicy };
 static void *policyVtbl[] = { UNKNOWN_DISPATCH, (void *)GetCurrentProfile };
-static void *profileVtbl[] = { UNKNOWN_DISPATCH, (void *)GetGloballyOpenPorts, (void *)GetAuthorizedApplications };
-static void *appsVtbl[] = { UNKNOWN_DISPATCH, (void *)AddApp, (void *)RemoveApp };
-static void *portsVtbl[] = { UNKNOWN_DISPATCH, (void *)AddPort, (void *)RemovePort };
-static void *appVtbl[] = { UNKNOWN_DISPATCH, (void *)NotImplemented, (void *)PutName, (void *)NotImplemented, (void *)PutPath };
-static void *portVtbl[] = { UNKNOWN_DISPATCH, (void *)NotImplemented, (void *)PutName, (void *)NotImplemented,
-    (void *)PutProtocol, (void *)NotImplemented, (void *)PutPort };
+/* Type, FirewallEnabled, ExceptionsNotAllowed, NotificationsDisabled, UnicastResponsesToMulticastBroadcastDisabled,
+ * RemoteAdminSettings, IcmpSettings, GloballyOpenPorts, Services, AuthorizedApplications */
+static void *profileVtbl[] = { UNKNOWN_DISPATCH, NOT_CALLED, NOT_CALLED, NOT_CALLED, NOT_CALLED, NOT_CALLED, NOT_CALLED,
+    NOT_CALLED, NOT_CALLED, NOT_CALLED, NOT_CALLED, NOT_CALLED, (void *)GetGloballyOpenPorts, NOT_CALLED,
+    (void *)GetAuthorizedApplications };
+/* Count, Add, Remove */
+static void *appsVtbl[] = { UNKNOWN_DISPATCH, NOT_CALLED, (void *)AddApp, (void *)RemoveApp };
+static void *portsVtbl[] = { UNKNOWN_DISPATCH, NOT_CALLED, (void *)AddPort, (void *)RemovePort };
+/* Name, ProcessImageFileName */
+static void *appVtbl[] = { UNKNOWN_DISPATCH, NOT_CALLED, (void *)PutName, NOT_CALLED, (void *)PutPath };
+/* Name, IpVersion, Protocol, Port */
+static void *portVtbl[] = { UNKNOWN_DISPATCH, NOT_CALLED, (void *)PutName, NOT_CALLED, NOT_CALLED,
+    NOT_CALLED, (void *)PutProtocol, NOT_CALLED, (void *)PutPort };
 
 HRESULT CoCreateInstance(const GUID *clsid, void *outer, uint32_t context, const GUID *iid, void **out)
 {

@@ -18,6 +18,22 @@ namespace NetFwTypeLib
         NET_FW_IP_PROTOCOL_UDP = 17,
         NET_FW_IP_PROTOCOL_ANY = 256
     }
+
+    public enum NET_FW_IP_VERSION_
+    {
+        NET_FW_IP_VERSION_V4 = 0,
+        NET_FW_IP_VERSION_V6 = 1,
+        NET_FW_IP_VERSION_ANY = 2,
+        NET_FW_IP_VERSION_MAX = 3
+    }
+
+    public enum NET_FW_PROFILE_TYPE_
+    {
+        NET_FW_PROFILE_DOMAIN = 0,
+        NET_FW_PROFILE_STANDARD = 1,
+        NET_FW_PROFILE_CURRENT = 2,
+        NET_FW_PROFILE_TYPE_MAX = 3
+    }
         /// <summary>
         /// A firewall exception for one program, keyed by its executable path.
         /// </summary>
@@ -68,6 +84,14 @@ namespace NetFwTypeLib
         [Guid("644EFD52-CCF9-486C-97A2-39F352570B30")]
         public interface INetFwAuthorizedApplications : System.Collections.IEnumerable
         {
+            // Properties:
+            [DispId(1)]
+            int Count
+            {
+                [DispId(1)]
+                get;
+            }
+
             // Methods:
             [DispId(2)]
             [TypeLibFunc((short)0x40)]
@@ -107,8 +131,8 @@ namespace NetFwTypeLib
         }
 
         /// <summary>
-        /// One globally open port. The DispId values must match the COM interface, so 2 is skipped
-        /// on purpose here and must not be renumbered.
+        /// One globally open port. The members stand in the COM interface's order, since each
+        /// takes the next slot.
         /// </summary>
         [ComImport]
         [TypeLibType(TypeLibTypeFlags.FOleAutomation
@@ -126,6 +150,16 @@ namespace NetFwTypeLib
                 [DispId(1)]
                 [param: In,
                     MarshalAs(UnmanagedType.BStr)]
+                set;
+            }
+
+            [DispId(2)]
+            NetFwTypeLib.NET_FW_IP_VERSION_ IpVersion
+            {
+                [DispId(2)]
+                get;
+                [DispId(2)]
+                [param: In]
                 set;
             }
 
@@ -164,6 +198,14 @@ namespace NetFwTypeLib
         [Guid("C0E9D7FA-E07E-430A-B19A-090CE82D92E2")]
         public interface INetFwOpenPorts : System.Collections.IEnumerable
         {
+            // Properties:
+            [DispId(1)]
+            int Count
+            {
+                [DispId(1)]
+                get;
+            }
+
             // Methods:
             [DispId(2)]
             [TypeLibFunc((short)0x40)]
@@ -208,8 +250,8 @@ namespace NetFwTypeLib
         }
 
         /// <summary>
-        /// Only the two collections used by the installer are declared; their DispIds 8 and 10 must
-        /// match the COM interface, and the gaps must stay.
+        /// The installer uses only the two collections; the members before and between them are
+        /// declared to keep the COM interface's slots, and the interfaces they return stay object.
         /// </summary>
         [ComImport]
         [TypeLibType(TypeLibTypeFlags.FOleAutomation
@@ -218,6 +260,68 @@ namespace NetFwTypeLib
         public interface INetFwProfile
         {
             // Properties:
+            [DispId(1)]
+            NetFwTypeLib.NET_FW_PROFILE_TYPE_ Type
+            {
+                [DispId(1)]
+                get;
+            }
+
+            [DispId(2)]
+            bool FirewallEnabled
+            {
+                [DispId(2)]
+                get;
+                [DispId(2)]
+                [param: In]
+                set;
+            }
+
+            [DispId(3)]
+            bool ExceptionsNotAllowed
+            {
+                [DispId(3)]
+                get;
+                [DispId(3)]
+                [param: In]
+                set;
+            }
+
+            [DispId(4)]
+            bool NotificationsDisabled
+            {
+                [DispId(4)]
+                get;
+                [DispId(4)]
+                [param: In]
+                set;
+            }
+
+            [DispId(5)]
+            bool UnicastResponsesToMulticastBroadcastDisabled
+            {
+                [DispId(5)]
+                get;
+                [DispId(5)]
+                [param: In]
+                set;
+            }
+
+            [DispId(6)]
+            object RemoteAdminSettings
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(6)]
+                get;
+            }
+
+            [DispId(7)]
+            object IcmpSettings
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(7)]
+                get;
+            }
 
             [DispId(8)]
             NetFwTypeLib.INetFwOpenPorts GloballyOpenPorts
@@ -225,6 +329,14 @@ namespace NetFwTypeLib
                 [return: MarshalAs(UnmanagedType.Interface)]
                 [DispId(8)]
                 [TypeLibFunc((short)0x40)]
+                get;
+            }
+
+            [DispId(9)]
+            object Services
+            {
+                [return: MarshalAs(UnmanagedType.Interface)]
+                [DispId(9)]
                 get;
             }
 
