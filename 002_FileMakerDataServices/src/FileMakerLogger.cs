@@ -8,6 +8,7 @@ namespace FileMakerDataServices
     {
         private const string LOG_FILENAME = "gateway.log";
         private static string LogFilePath;
+        private static readonly object LogLock = new object();
 
         public static string logFilePath
         {
@@ -29,7 +30,8 @@ namespace FileMakerDataServices
         public static void logEntry( string pLine )
         {
             getApplicationPath();
-            File.AppendAllText( logFilePath, DateTime.Now.ToString() + "\t" + pLine + Environment.NewLine );
+            lock ( LogLock )
+                File.AppendAllText( logFilePath, DateTime.Now.ToString() + "\t" + pLine + Environment.NewLine );
         }
     }
 }

@@ -99,6 +99,8 @@ namespace LorroVik
                 object imagePath
                     = key.GetValue("ImagePath");
 
+                key.Close();
+
                 return imagePath.ToString().Replace("\"", string.Empty);
             }
 

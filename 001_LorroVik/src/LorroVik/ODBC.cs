@@ -56,12 +56,16 @@ namespace LorroVik
 
                             version.SetValue(FILEMAKER_DISABLED, disabled);
                         }
+
+                        version.Close();
                     }
                     catch (Exception)
                     {
                         // key folder not found - no plugins installed
                     }
                 }
+
+                subkey.Close();
             }
     }
 }
