@@ -49,12 +49,12 @@ namespace NetFwTypeLib
             {
                 [return: MarshalAs(UnmanagedType.BStr)]
                 [DispId(1)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 get;
                 [param: In]
                 [param: MarshalAs(UnmanagedType.BStr)]
                 [DispId(1)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 set;
             }
 
@@ -63,12 +63,12 @@ namespace NetFwTypeLib
             {
                 [return: MarshalAs(UnmanagedType.BStr)]
                 [DispId(2)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 get;
                 [param: In]
                 [param: MarshalAs(UnmanagedType.BStr)]
                 [DispId(2)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 set;
             }
 
@@ -94,14 +94,14 @@ namespace NetFwTypeLib
 
             // Methods:
             [DispId(2)]
-            [TypeLibFunc((short)0x40)]
+            [TypeLibFunc(TypeLibFuncFlags.FHidden)]
             void Add(
                 [In]
                 [MarshalAs(UnmanagedType.Interface)]
                 NetFwTypeLib.INetFwAuthorizedApplication app);
 
             [DispId(3)]
-            [TypeLibFunc((short)0x40)]
+            [TypeLibFunc(TypeLibFuncFlags.FHidden)]
             void Remove(
                 [In]
                 [MarshalAs(UnmanagedType.BStr)]
@@ -124,7 +124,7 @@ namespace NetFwTypeLib
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
                 [DispId(1)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 get;
             }
 
@@ -208,7 +208,7 @@ namespace NetFwTypeLib
 
             // Methods:
             [DispId(2)]
-            [TypeLibFunc((short)0x40)]
+            [TypeLibFunc(TypeLibFuncFlags.FHidden)]
             void Add(
                 [In]
                 [MarshalAs(UnmanagedType.Interface)]
@@ -219,7 +219,7 @@ namespace NetFwTypeLib
             /// remove.
             /// </summary>
             [DispId(3)]
-            [TypeLibFunc((short)0x40)]
+            [TypeLibFunc(TypeLibFuncFlags.FHidden)]
             void Remove(
                 [In]
                 int portNumber,
@@ -243,7 +243,7 @@ namespace NetFwTypeLib
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
                 [DispId(1)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 get;
             }
 
@@ -328,7 +328,7 @@ namespace NetFwTypeLib
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
                 [DispId(8)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 get;
             }
 
@@ -345,7 +345,7 @@ namespace NetFwTypeLib
             {
                 [return: MarshalAs(UnmanagedType.Interface)]
                 [DispId(10)]
-                [TypeLibFunc((short)0x40)]
+                [TypeLibFunc(TypeLibFuncFlags.FHidden)]
                 get;
             }
 
