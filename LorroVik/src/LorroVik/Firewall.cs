@@ -28,14 +28,14 @@ namespace LorroVik
                 INetFwAuthorizedApplications apps
                     = fwProfile.AuthorizedApplications;
 
-                INetFwAuthorizedApplication windowsApp
+                INetFwAuthorizedApplication gatewayApp
                     = (INetFwAuthorizedApplication)getInstance("INetAuthApp");
 
                 // This name is only a label; removal goes by image path, not by name.
-                windowsApp.Name = "BrimeTra Gateway";
-                windowsApp.ProcessImageFileName = imageFilename;
+                gatewayApp.Name = "BrimeTra Gateway";
+                gatewayApp.ProcessImageFileName = imageFilename;
 
-                apps.Add(windowsApp);
+                apps.Add(gatewayApp);
 
                 // Dropping references lets the COM wrappers be released; nothing below uses them.
                 apps = null;
@@ -43,18 +43,18 @@ namespace LorroVik
                 INetFwOpenPorts globalPorts
                     = fwProfile.GloballyOpenPorts;
 
-                INetFwOpenPort mobilePort;
+                INetFwOpenPort gatewayPort;
 
                 foreach (int port in hfPorts)
                 {
-                    mobilePort
+                    gatewayPort
                         = (INetFwOpenPort)getInstance("INetOpenPort");
 
-                    mobilePort.Port = port;
-                    mobilePort.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
-                    mobilePort.Name = "BrimeTra Gateway Port";
+                    gatewayPort.Port = port;
+                    gatewayPort.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
+                    gatewayPort.Name = "BrimeTra Gateway Port";
 
-                    globalPorts.Add(mobilePort);
+                    globalPorts.Add(gatewayPort);
                 }
 
                 globalPorts = null;
