@@ -23,8 +23,7 @@ namespace FileMakerDataServices
 
         private static string getApplicationPath()
         {
-            string lPath = Path.GetDirectoryName( Assembly.GetEntryAssembly().Location );
-            return lPath;
+            return Path.GetDirectoryName( Assembly.GetEntryAssembly().Location );
         }
 
         public static void logEntry( string pLine )

@@ -91,10 +91,7 @@ namespace LorroVik
         protected string getImageFilename()
             {
                 RegistryKey key
-                    = Registry.LocalMachine;
-
-                key
-                    = key.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\BrimeTraGateway");
+                    = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\BrimeTraGateway");
 
                 object imagePath
                     = key.GetValue("ImagePath");

@@ -20,11 +20,8 @@ namespace LorroVik
 
         public void enable()
             {
-                RegistryKey key
-                    = Registry.CurrentUser;
-
                 RegistryKey subkey
-                    = key.OpenSubKey(FILEMAKER_PRO);
+                    = Registry.CurrentUser.OpenSubKey(FILEMAKER_PRO);
 
                 // Throws if the FileMaker Pro key is missing, since OpenSubKey returns null and
                 // this call is outside the try.
